@@ -50,6 +50,7 @@ namespace CardSharkV
             this.attachedWindow.GroupsAndPicturesPanel.Visibility = Visibility.Collapsed;
             this.attachedWindow.GroupsRenamePanel.Visibility = Visibility.Collapsed;
             this.attachedWindow.TargetCopyPanel.Visibility = Visibility.Collapsed;
+            this.attachedWindow.FinishTextPanel.Visibility = Visibility.Collapsed;
             this.attachedWindow.StepButtonsPanel.Visibility = Visibility.Visible;
 
             ShowWelcomePanel();
