@@ -5,7 +5,6 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Reflection;
 using System.Text;
-using CardSharkV;
 using Xunit;
 
 namespace CardSharkV.Tests

@@ -28,8 +28,8 @@ namespace gma.Drawing.ImageInfo
             }
             catch (Exception)
             {
-                // Mono reports a missing property with a plain Exception, Windows with ArgumentException.
-                dtOrig = DateTime.MinValue;
+                // Mono reports a missing property with a plain Exception, Windows with ArgumentException;
+                // either way DTOrig keeps DateTime.MinValue.
             }
         }
 
