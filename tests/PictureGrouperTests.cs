@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
@@ -64,6 +65,47 @@ namespace CardSharkV.Tests
                 Assert.Equal(DateTime.MinValue, found[0].PictureDate);
                 Assert.Equal(new DateTime(2020, 1, 2, 3, 4, 5), found[1].PictureDate);
                 Assert.Equal(new DateTime(2021, 7, 4, 10, 20, 30), found[2].PictureDate);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void DeleteAfterCopyKeepsSourcesThatCouldNotBeCopied()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            string source = Path.Combine(folder, "card");
+            string target = Path.Combine(folder, "target");
+            Directory.CreateDirectory(source);
+            Directory.CreateDirectory(target);
+            try
+            {
+                File.WriteAllText(Path.Combine(source, "a.mov"), "first camera");
+                File.WriteAllText(Path.Combine(source, "b.mov"), "second file");
+                PictureGrouper grouper = new PictureGrouper();
+                grouper.GetPictures(source, null);
+
+                // CreateGroups needs a running WPF application, so the groups are set directly.
+                List<GroupAndFile> found = (List<GroupAndFile>)typeof(PictureGrouper)
+                    .GetField("allPictureInfo", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(grouper);
+                found.ForEach(f => f.GroupName = "Trip");
+                typeof(PictureGrouper).GetField("groupsAndFiles", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .SetValue(grouper, new ObservableCollection<GroupAndFile>(found));
+                GroupAndFile taken = found.Find(f => f.FileInfo.Name == "a.mov");
+                string takenFolder = target + "\\" + taken.FullGroupName;
+                Directory.CreateDirectory(takenFolder);
+                File.WriteAllText(takenFolder + "\\a.mov", "other camera");
+
+                grouper.CopyFiles(target, null);
+                grouper.DeleteFiles(null);
+
+                GroupAndFile copied = found.Find(f => f.FileInfo.Name == "b.mov");
+                Assert.Equal("second file", File.ReadAllText(target + "\\" + copied.FullGroupName + "\\b.mov"));
+                Assert.False(File.Exists(Path.Combine(source, "b.mov")));
+                Assert.Equal("first camera", File.ReadAllText(Path.Combine(source, "a.mov")));
+                Assert.Equal("other camera", File.ReadAllText(takenFolder + "\\a.mov"));
             }
             finally
             {

@@ -119,6 +119,7 @@ namespace CardSharkV
         string currentGroupName;
         
         List<GroupAndFile> allPictureInfo;
+        HashSet<GroupAndFile> copiedFiles = new HashSet<GroupAndFile>();
 
         /// <summary>
         /// Patterns for non-JPEG files, which are dated by last write time instead of by picture
@@ -378,6 +379,7 @@ namespace CardSharkV
         {
             int totalWork = groupsAndFiles.Count;
             int currentWork = 0;
+            copiedFiles = new HashSet<GroupAndFile>();
 
             foreach (GroupAndFile gaf in groupsAndFiles)
             {
@@ -387,8 +389,8 @@ namespace CardSharkV
 
                 try
                 {
-                    // Errors are ignored; if the folder is missing, the copy below fails and that
-                    // error is ignored too.
+                    // Errors are ignored; if the folder is missing, the copy below fails and the
+                    // source is kept.
                     Directory.CreateDirectory(fullDestinationFolder);
                 }
                 catch
@@ -402,8 +404,9 @@ namespace CardSharkV
                 try
                 {
                     // File.Copy does not overwrite, so a file already at the destination makes it
-                    // throw; the error is ignored and the existing file is kept.
+                    // throw; the existing file is kept and the source is not marked as copied.
                     File.Copy(source, fullDestinationFileName);
+                    copiedFiles.Add(gaf);
                 }
                 catch
                 {
@@ -419,8 +422,8 @@ namespace CardSharkV
             }
         }
         /// <summary>
-        /// Deletes every source file listed in groupsAndFiles independently of what CopyFiles
-        /// achieved; failures are ignored but still counted for progress.
+        /// Deletes the source files that the last CopyFiles copied; the others are kept. Failures
+        /// are ignored, and every file in groupsAndFiles is counted for progress.
         /// </summary>
         public void DeleteFiles(BackgroundWorker worker)
         {
@@ -432,7 +435,10 @@ namespace CardSharkV
                 string fullFileName = gaf.FileInfo.FullName;
                 try
                 {
-                    System.IO.File.Delete(fullFileName);
+                    if (copiedFiles.Contains(gaf))
+                    {
+                        System.IO.File.Delete(fullFileName);
+                    }
                 }
                 catch
                 {
