@@ -105,6 +105,11 @@ namespace Localization
 				{
 					Uri uri = new Uri(sb.ToString(), UriKind.RelativeOrAbsolute);
 					sri = Application.GetRemoteStream(uri);
+					// A missing file gives null, not an exception; the catch then tries the language file.
+					if (sri == null)
+					{
+						throw new FileNotFoundException();
+					}
 					fTryAgain = true;
 				}
 				catch
