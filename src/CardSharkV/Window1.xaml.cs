@@ -100,7 +100,7 @@ namespace CardSharkV
                     return;
                 }
 
-                if ((Boolean)this.checkBoxOpenTargetOnExit.IsChecked)
+                if ((Boolean)this.checkBoxOpenTargetOnExit.IsChecked && Directory.Exists(this.textBoxTargetFolder.Text))
                 {
                     Process.Start(this.textBoxTargetFolder.Text);
                 }
@@ -448,6 +448,10 @@ namespace CardSharkV
 
         public void buttonScan_Click(object sender, RoutedEventArgs e)
         {
+            if (this.backgroundWorker.IsBusy)
+            {
+                return;
+            }
             this.listViewGroups.ItemsSource = null;
             this.pictureGrouper = new PictureGrouper();
             String sourceDir = this.textBoxSourceFolder.Text;
@@ -475,6 +479,11 @@ namespace CardSharkV
             this.backgroundWorker.ProgressChanged -= new ProgressChangedEventHandler(ScanProgress);
             this.backgroundWorker.DoWork -= new DoWorkEventHandler(this.pictureGrouper.GetPicturesAsync);
             this.buttonScan.IsEnabled = true;
+            if (e.Error != null)
+            {
+                MessageBox.Show(e.Error.Message);
+                return;
+            }
             this.CreateInitialGroups();
         }
 
@@ -506,8 +515,15 @@ namespace CardSharkV
         {
             this.operationProgress.Value = 0;
             this.operationProgress.Visibility = Visibility.Hidden;
-            this.listViewGroups.ItemsSource = this.pictureGrouper.Groups;
-            this.listViewGroups.SelectedIndex = 0;
+            if (e.Error != null)
+            {
+                MessageBox.Show(e.Error.Message);
+            }
+            else
+            {
+                this.listViewGroups.ItemsSource = this.pictureGrouper.Groups;
+                this.listViewGroups.SelectedIndex = 0;
+            }
 
             this.backgroundWorkerGroupPictures.ProgressChanged -= new ProgressChangedEventHandler(this.OnGroupProgress);
             this.backgroundWorkerGroupPictures.RunWorkerCompleted -= new RunWorkerCompletedEventHandler(OnGroupCompleted);
@@ -523,9 +539,9 @@ namespace CardSharkV
 
         private void CreateInitialGroups()
         {
-            if (this.pictureGrouper != null)
+            int gapTimeMinutes;
+            if (this.pictureGrouper != null && int.TryParse(this.textBoxGroupGap.Text, out gapTimeMinutes))
             {
-                int gapTimeMinutes = int.Parse(this.textBoxGroupGap.Text);
                 Properties.Settings.Default.LastGroupGap = gapTimeMinutes;
 
                 this.MakeGroups(gapTimeMinutes);
@@ -535,7 +551,7 @@ namespace CardSharkV
         public void buttonCopy_Click(object sender, RoutedEventArgs e)
         {
             string targetDir = this.textBoxTargetFolder.Text;
-            if (Directory.Exists(targetDir))
+            if (Directory.Exists(targetDir) && !this.backgroundWorker.IsBusy)
             {
                 Vfndpoz verifier = new Vfndpoz();
                 if (verifier.Vrfgntfx(AppDataInfo.AppDataPath + "license.xml"))
@@ -594,7 +610,11 @@ namespace CardSharkV
             }
             this.buttonCopy.Content = Application.Current.Resources["strCopy"] as string;
 
-            if ((Boolean)this.checkBoxDeleteSourceFiles.IsChecked)
+            if (e.Error != null)
+            {
+                MessageBox.Show(e.Error.Message);
+            }
+            else if ((Boolean)this.checkBoxDeleteSourceFiles.IsChecked)
             {
                 this.pictureGrouper.DeleteFiles(null);
             }
@@ -607,6 +627,8 @@ namespace CardSharkV
 
         private void Init()
         {
+            this.pictureGrouper = new PictureGrouper();
+
             try
             {
                 this.textBoxTargetFolder.Text = Properties.Settings.Default.LastTargetFolder;
@@ -633,8 +655,6 @@ namespace CardSharkV
             {
                 this.textBoxGroupGap.Text = Application.Current.Resources["str40"] as string;
             }
-
-            this.pictureGrouper = new PictureGrouper();
         }
 
         protected override void OnClosing(CancelEventArgs e)
