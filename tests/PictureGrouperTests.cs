@@ -42,6 +42,12 @@ namespace CardSharkV.Tests
             File.WriteAllBytes(path, file.ToArray());
         }
 
+        static List<GroupAndFile> AllPictureInfo(PictureGrouper grouper)
+        {
+            return (List<GroupAndFile>)typeof(PictureGrouper)
+                .GetField("allPictureInfo", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(grouper);
+        }
+
         [Fact]
         public void ScanDatesJpegsByExifAndOtherFilesByTimeSortedThroughSubfolders()
         {
@@ -59,8 +65,7 @@ namespace CardSharkV.Tests
                 PictureGrouper grouper = new PictureGrouper();
                 grouper.GetPictures(folder, null);
 
-                List<GroupAndFile> found = (List<GroupAndFile>)typeof(PictureGrouper)
-                    .GetField("allPictureInfo", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(grouper);
+                List<GroupAndFile> found = AllPictureInfo(grouper);
                 Assert.Equal(new[] { "undated.jpg", "clip.mov", "dated.jpg" }, found.ConvertAll(f => f.FileInfo.Name));
                 Assert.Equal(DateTime.MinValue, found[0].PictureDate);
                 Assert.Equal(new DateTime(2020, 1, 2, 3, 4, 5), found[1].PictureDate);
@@ -88,8 +93,7 @@ namespace CardSharkV.Tests
                 grouper.GetPictures(source, null);
 
                 // CreateGroups needs a running WPF application, so the groups are set directly.
-                List<GroupAndFile> found = (List<GroupAndFile>)typeof(PictureGrouper)
-                    .GetField("allPictureInfo", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(grouper);
+                List<GroupAndFile> found = AllPictureInfo(grouper);
                 found.ForEach(f => f.GroupName = "Trip");
                 typeof(PictureGrouper).GetField("groupsAndFiles", BindingFlags.NonPublic | BindingFlags.Instance)
                     .SetValue(grouper, new ObservableCollection<GroupAndFile>(found));
