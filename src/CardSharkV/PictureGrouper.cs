@@ -73,8 +73,7 @@ namespace CardSharkV
         {
             get
             {
-                string path = string.Format("{0:0000}\\{1:0000}_{2:00}\\{3:00} ", PictureDate.Year, PictureDate.Year, PictureDate.Month, PictureDate.Day);
-                return path;
+                return string.Format("{0:0000}\\{1:0000}_{2:00}\\{3:00} ", PictureDate.Year, PictureDate.Year, PictureDate.Month, PictureDate.Day);
             }
         }
 
@@ -206,7 +205,7 @@ namespace CardSharkV
                 {
                     // Example: 3 of 8 files done gives 3/8*100 = 37.5, truncated to 37; with no
                     // files the loop never runs, so there is no division by zero.
-                    int progress = (int)(((float)currentWorkCompleted / (float)totalWork) * 100);
+                    int progress = (int)(((float)currentWorkCompleted / totalWork) * 100);
                     worker.ReportProgress(progress);
                 }
             }
@@ -249,7 +248,7 @@ namespace CardSharkV
                 currentWorkCompleted++;
                 if (worker != null)
                 {
-                    int progress = (int)(((float)currentWorkCompleted / (float)totalWork) * 100);
+                    int progress = (int)(((float)currentWorkCompleted / totalWork) * 100);
                     worker.ReportProgress(progress);
                 }
             }
@@ -269,12 +268,12 @@ namespace CardSharkV
         {
             BackgroundWorker worker = sender as BackgroundWorker;
 
-            int GroupGapTime = (int)e.Argument;
+            int groupGapTime = (int)e.Argument;
 
-            CreateGroups(GroupGapTime, worker);
+            CreateGroups(groupGapTime, worker);
 
         }
-        public void CreateGroups(int GroupGapTime, BackgroundWorker worker)
+        public void CreateGroups(int groupGapTime, BackgroundWorker worker)
         {
             ResetGroups();
 
@@ -293,39 +292,34 @@ namespace CardSharkV
 
             foreach (GroupAndFile gaf in allPictureInfo)
             {
-                bool shouldAddToCollection = true;
-                if (shouldAddToCollection)
+                DateTime compareDate = gaf.PictureDate;
+
+                TimeSpan difference = compareDate - lastImageTime;
+                // Strictly greater: with a 30-minute gap, files at 10:00, 10:20 and 11:00 give
+                // differences of 20 and 40 minutes, so the first two share a group and 11:00
+                // starts the next; a difference of exactly 30 would not split.
+                if (difference > TimeSpan.FromMinutes(groupGapTime))
                 {
-
-                    DateTime compareDate = gaf.PictureDate;
-
-                    TimeSpan difference = compareDate - lastImageTime;
-                    // Strictly greater: with a 30-minute gap, files at 10:00, 10:20 and 11:00 give
-                    // differences of 20 and 40 minutes, so the first two share a group and 11:00
-                    // starts the next; a difference of exactly 30 would not split.
-                    if (difference > TimeSpan.FromMinutes(GroupGapTime))
-                    {
-                        groupNumber++;
-                        currentGroupName = string.Format(groupFillString, groupNumber);
-                    }
-
-                    gaf.GroupName = currentGroupName;
-                    groupsAndFiles.Add(gaf);
-
-                    // Groups keeps the order in which names first appear, with no duplicates, and
-                    // that order is chronological because the list was sorted.
-                    if (!groups.Contains(gaf.GroupName))
-                    {
-                        groups.Add(gaf.GroupName);
-                    }
-
-                    lastImageTime = compareDate;
+                    groupNumber++;
+                    currentGroupName = string.Format(groupFillString, groupNumber);
                 }
+
+                gaf.GroupName = currentGroupName;
+                groupsAndFiles.Add(gaf);
+
+                // Groups keeps the order in which names first appear, with no duplicates, and
+                // that order is chronological because the list was sorted.
+                if (!groups.Contains(gaf.GroupName))
+                {
+                    groups.Add(gaf.GroupName);
+                }
+
+                lastImageTime = compareDate;
 
                 currentWork++;
                 if (worker != null)
                 {
-                    int progress = (int)(((float)currentWork / (float)totalWork) * 100);
+                    int progress = (int)(((float)currentWork / totalWork) * 100);
                     worker.ReportProgress(progress);
                 }
             }
@@ -416,7 +410,7 @@ namespace CardSharkV
                 currentWork++;
                 if (worker != null)
                 {
-                    int progress = (int)(((float)currentWork / (float)totalWork) * 100);
+                    int progress = (int)(((float)currentWork / totalWork) * 100);
                     worker.ReportProgress(progress);
                 }
             }
@@ -447,7 +441,7 @@ namespace CardSharkV
                 currentWork++;
                 if (worker != null)
                 {
-                    int progress = (int)(((float)currentWork / (float)totalWork) * 100);
+                    int progress = (int)(((float)currentWork / totalWork) * 100);
                     worker.ReportProgress(progress);
                 }
             }
