@@ -160,7 +160,7 @@ namespace CardSharkV
 
         void borderLicenseDrop_PreviewDragOver(object sender, System.Windows.DragEventArgs e)
         {
-            if (e.Data.GetDataPresent(DataFormats.FileDrop, true) && this.IsFolder(e) != null)
+            if (e.Data.GetDataPresent(DataFormats.FileDrop, true) && this.GetDroppedFolder(e) != null)
             {
                 e.Effects = DragDropEffects.All;
                 e.Handled = true;
@@ -188,7 +188,7 @@ namespace CardSharkV
         {
             e.Handled = true;
 
-            String licenseFileName = this.IsFile(e);
+            String licenseFileName = this.GetDroppedFile(e);
             if (licenseFileName == null)
             {
                 return;
@@ -243,7 +243,7 @@ namespace CardSharkV
         {
             e.Handled = true;
 
-            string sourceDir = this.IsFolder(e);
+            string sourceDir = this.GetDroppedFolder(e);
             if (sourceDir == null)
             {
                 return;
@@ -259,14 +259,14 @@ namespace CardSharkV
 
         void textBox_DragOver(object sender, System.Windows.DragEventArgs e)
         {
-            if (e.Data.GetDataPresent(DataFormats.FileDrop, true) && this.IsFolder(e) != null)
+            if (e.Data.GetDataPresent(DataFormats.FileDrop, true) && this.GetDroppedFolder(e) != null)
             {
                 e.Effects = DragDropEffects.All;
                 e.Handled = true;
             }
         }
 
-        private string IsFolder(DragEventArgs args)
+        private string GetDroppedFolder(DragEventArgs args)
         {
             string[] dragData;
             if (args.Data.GetDataPresent(DataFormats.FileDrop, true))
@@ -284,7 +284,7 @@ namespace CardSharkV
             return null;
         }
 
-        private string IsFile(DragEventArgs args)
+        private string GetDroppedFile(DragEventArgs args)
         {
             string[] dragData;
             if (args.Data.GetDataPresent(DataFormats.FileDrop, true))
@@ -429,12 +429,12 @@ namespace CardSharkV
         // Thanks http://www.codeproject.com/KB/wpf/FilterInWPF.aspx
         public bool FilterGroup(object item) 
         {
-            GroupAndFile ph = item as GroupAndFile;
-            if (ph == null)
+            GroupAndFile gaf = item as GroupAndFile;
+            if (gaf == null)
             {
                 return false;
             }
-            else if (!ph.GroupName.Equals(listViewGroups.SelectedValue))
+            else if (!gaf.GroupName.Equals(listViewGroups.SelectedValue))
             {
               return false;
             }
