@@ -78,7 +78,7 @@ namespace gma.Drawing.ImageInfo
         /// </summary>
         public static implicit operator double(Fraction f)
         {
-            return ((double)f.num) / ((double)f.den);
+            return ((double)f.num) / f.den;
         }
     }
 }
